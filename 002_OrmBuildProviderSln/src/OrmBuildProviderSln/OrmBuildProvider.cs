@@ -92,7 +92,7 @@ namespace OrmBuildProviderSln
             {
                 OrmTableDescriptor tableDesc = desc.Descriptors[i];
                 builder.AppendLine("///----------" + tableDesc.ClassName + "   Class-----------");
-                builder.AppendLine("   public class " + tableDesc.ClassName);
+                builder.AppendLine("   public " + (tableDesc.AllowPartialClass ? "partial " : "") + "class " + tableDesc.ClassName);
                 builder.AppendLine("   {");
 
                 string strKeyFieldType = string.Empty;

@@ -1,0 +1,2 @@
+CREATE TABLE Customers (CustomerID INT PRIMARY KEY, Name NVARCHAR(50), Since DATETIME, Credit DECIMAL(10, 2));
+CREATE TABLE Orders (OrderID INT PRIMARY KEY, CustomerID INT, Shipped BIT, Weight FLOAT);
