@@ -178,7 +178,7 @@ namespace OrmBuildProviderSln
         private CodeCompileUnit BuildCodeTree(string fileName)
         {
             OrmDescriptor desc = ExtractInfo(fileName);
-            CodeCompileUnit unit = GenerateCodeDomeTree(desc);
+            CodeCompileUnit unit = GenerateCodeDomTree(desc);
             return unit;
         }
 
@@ -235,7 +235,7 @@ namespace OrmBuildProviderSln
         /// CodeDOM counterpart of the text generator; it builds fields, properties and list classes
         /// but no key members or DAL interface.
         /// </summary>
-        private CodeCompileUnit GenerateCodeDomeTree(OrmDescriptor desc)
+        private CodeCompileUnit GenerateCodeDomTree(OrmDescriptor desc)
         {
             CodeCompileUnit unit = new CodeCompileUnit();
 
