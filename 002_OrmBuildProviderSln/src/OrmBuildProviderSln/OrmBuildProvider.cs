@@ -109,14 +109,14 @@ namespace OrmBuildProviderSln
                 {
                     DataColumn column = tableSchema.Columns[j];
                     string strFieldName = column.ColumnName;
-                    Type strFieldType = column.DataType;
+                    Type fieldType = column.DataType;
                     // Backing fields are the lower-cased column name with a leading underscore, so
                     // columns differing only in case would collide.
                     string strPrivateVarName = "_" + strFieldName.ToLower();
                     // Type.ToString gives the full CLR name, for example System.Int32, which is
                     // valid C# in the generated file.
-                    builder.AppendLine("     private " + strFieldType.ToString() + " " + strPrivateVarName + ";");
-                    builder.AppendLine("     public " + strFieldType.ToString() + " " + strFieldName);
+                    builder.AppendLine("     private " + fieldType.ToString() + " " + strPrivateVarName + ";");
+                    builder.AppendLine("     public " + fieldType.ToString() + " " + strFieldName);
                     builder.AppendLine("     {");                    //construct the property...
                     builder.AppendLine("         set{ " + strPrivateVarName + " = value;}");
                     builder.AppendLine("         get{ return " + strPrivateVarName + ";}");
@@ -125,7 +125,7 @@ namespace OrmBuildProviderSln
                     // The key match ignores case, so a keyFieldName of "id" matches a column "ID".
                     if (strFieldName.ToUpper() == tableDesc.KeyFieldName.ToUpper())
                     {
-                        strKeyFieldType = strFieldType.ToString();
+                        strKeyFieldType = fieldType.ToString();
                     }
                 }
                 // An empty key type means no selected column matched keyFieldName, so generation
