@@ -281,10 +281,10 @@ namespace OrmBuildProviderSln
                     fieldVar.TargetObject = new CodeThisReferenceExpression();
                     fieldVar.FieldName = privateVarName;
 
-                    CodeMethodReturnStatement lhs = new CodeMethodReturnStatement(fieldVar);
-                    property.GetStatements.Add(lhs);
-                    CodeAssignStatement rhs = new CodeAssignStatement(fieldVar, new CodePropertySetValueReferenceExpression());
-                    property.SetStatements.Add(rhs);
+                    CodeMethodReturnStatement getStatement = new CodeMethodReturnStatement(fieldVar);
+                    property.GetStatements.Add(getStatement);
+                    CodeAssignStatement setStatement = new CodeAssignStatement(fieldVar, new CodePropertySetValueReferenceExpression());
+                    property.SetStatements.Add(setStatement);
                     newTypeClass.Members.Add(property);
                 }
 
